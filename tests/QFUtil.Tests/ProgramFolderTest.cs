@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -20,6 +22,7 @@ namespace QFUtil.Tests
     /// </summary>
     public abstract class ProgramFolderTest : IDisposable
     {
+        private static readonly BlockingCollection<Action> UI_WORK = StartUiThread();
         protected readonly string Folder = Application.StartupPath;
         private List<IDisposable> _owned = new List<IDisposable>();
 
@@ -31,8 +34,53 @@ namespace QFUtil.Tests
 
         public void Dispose()
         {
-            this._owned.ForEach(owned => owned.Dispose());
+            OnUiThread(() => this._owned.ForEach(owned => owned.Dispose()));
             this.Clean();
+        }
+
+        private static BlockingCollection<Action> StartUiThread()
+        {
+            BlockingCollection<Action> work = new BlockingCollection<Action>();
+            Thread thread = new Thread(() =>
+            {
+                foreach (Action action in work.GetConsumingEnumerable())
+                {
+                    action();
+                }
+            });
+            thread.IsBackground = true;
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            return work;
+        }
+
+        /// <summary>
+        /// Runs the action on the one thread that every window of the tests lives on, as the
+        /// program's windows live on its UI thread.
+        /// </summary>
+        protected static void OnUiThread(Action action)
+        {
+            Exception error = null;
+            using (ManualResetEventSlim done = new ManualResetEventSlim())
+            {
+                UI_WORK.Add(() =>
+                {
+                    try
+                    {
+                        action();
+                    }
+                    catch (Exception ex)
+                    {
+                        error = ex;
+                    }
+                    done.Set();
+                });
+                done.Wait();
+            }
+            if (error != null)
+            {
+                ExceptionDispatchInfo.Capture(error).Throw();
+            }
         }
 
         private void Clean()

@@ -34,15 +34,18 @@ namespace QFUtil.Tests
         public void BlackButton_OffersTheFoundPortsAndWaitsForAChoice()
         {
             File.WriteAllText(Path.Combine(this.Folder, "COM5"), string.Empty);
-            frmMain form = this.ShowForm();
+            OnUiThread(() =>
+            {
+                frmMain form = this.ShowForm();
 
-            Get<ExButton>(form, "btnNextEx1").PerformClick();
-            Pump(() => Get<int>(form, "_next") == 70, 15000);
+                Get<ExButton>(form, "btnNextEx1").PerformClick();
+                Pump(() => Get<int>(form, "_next") == 70, 15000);
 
-            Assert.Equal(70, Get<int>(form, "_next"));
-            ComSearcher.ComPortInfo port = Assert.Single(Get<ComboBox>(form, "cmbPortList").Items.Cast<ComSearcher.ComPortInfo>());
-            Assert.Equal("COM5", port.PortName);
-            Assert.Equal("USB Serial Device (COM5)", port.ToString());
+                Assert.Equal(70, Get<int>(form, "_next"));
+                ComSearcher.ComPortInfo port = Assert.Single(Get<ComboBox>(form, "cmbPortList").Items.Cast<ComSearcher.ComPortInfo>());
+                Assert.Equal("COM5", port.PortName);
+                Assert.Equal("USB Serial Device (COM5)", port.ToString());
+            });
         }
 
         [Theory]

@@ -22,13 +22,16 @@ namespace QFUtil.Tests
             {
                 File.WriteAllText(Path.Combine(this.Folder, "setting.ini"), setting_ini);
             }
-            frmMain form = this.ShowForm();
+            OnUiThread(() =>
+            {
+                frmMain form = this.ShowForm();
 
-            Assert.Equal(2, Get<int>(form, "_next"));
-            Assert.Equal(new Size(771, 450), form.ClientSize);
-            Assert.Equal(black, Get<ExButton>(form, "btnNextEx1").Visible);
-            Assert.Equal(black, Get<ExButton>(form, "btnNextEx2").Visible);
-            Assert.Equal(white, Get<ExButton>(form, "btnNextEx3").Visible);
+                Assert.Equal(2, Get<int>(form, "_next"));
+                Assert.Equal(new Size(771, 450), form.ClientSize);
+                Assert.Equal(black, Get<ExButton>(form, "btnNextEx1").Visible);
+                Assert.Equal(black, Get<ExButton>(form, "btnNextEx2").Visible);
+                Assert.Equal(white, Get<ExButton>(form, "btnNextEx3").Visible);
+            });
         }
 
         [Fact]
@@ -46,49 +49,61 @@ namespace QFUtil.Tests
         [Fact]
         public void Exit_ClosesWithoutAsking()
         {
-            frmMain form = this.ShowForm();
+            OnUiThread(() =>
+            {
+                frmMain form = this.ShowForm();
 
-            Get<Button>(form, "btnExit").PerformClick();
+                Get<Button>(form, "btnExit").PerformClick();
 
-            Assert.True(form.IsDisposed || !form.Visible);
+                Assert.True(form.IsDisposed || !form.Visible);
+            });
         }
 
         [Fact]
         public void DraggingTheMessage_MovesTheWindow()
         {
-            frmMain form = this.ShowForm();
-            Label message = Get<Label>(form, "lblMessage");
-            Point start = form.Location;
+            OnUiThread(() =>
+            {
+                frmMain form = this.ShowForm();
+                Label message = Get<Label>(form, "lblMessage");
+                Point start = form.Location;
 
-            Call(message, typeof(Control), "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 10, 10, 0));
-            Call(message, typeof(Control), "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, 40, 30, 0));
+                Call(message, typeof(Control), "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 10, 10, 0));
+                Call(message, typeof(Control), "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, 40, 30, 0));
 
-            Assert.Equal(new Point(start.X + 30, start.Y + 20), form.Location);
+                Assert.Equal(new Point(start.X + 30, start.Y + 20), form.Location);
+            });
         }
 
         [Fact]
         public void ImageButton_ShowsTheOverImageWhileTheMouseIsOverIt()
         {
-            frmMain form = this.ShowForm();
-            ExButton button = Get<ExButton>(form, "btnNextEx1");
+            OnUiThread(() =>
+            {
+                frmMain form = this.ShowForm();
+                ExButton button = Get<ExButton>(form, "btnNextEx1");
 
-            Call(button, typeof(ExButton), "OnMouseEnter", EventArgs.Empty);
-            Assert.Same(button.OverBackgroundImage, button.BackgroundImage);
-            Call(button, typeof(ExButton), "OnMouseLeave", EventArgs.Empty);
-            Assert.Same(button.NormalBackgroundImage, button.BackgroundImage);
+                Call(button, typeof(ExButton), "OnMouseEnter", EventArgs.Empty);
+                Assert.Same(button.OverBackgroundImage, button.BackgroundImage);
+                Call(button, typeof(ExButton), "OnMouseLeave", EventArgs.Empty);
+                Assert.Same(button.NormalBackgroundImage, button.BackgroundImage);
+            });
         }
 
         [Fact]
         public void DeviceChangeArrival_RaisesDeviceArrival()
         {
-            frmMain form = this.ShowForm();
-            bool arrived = false;
-            form.DeviceArrival += (sender, e) => arrived = true;
+            OnUiThread(() =>
+            {
+                frmMain form = this.ShowForm();
+                bool arrived = false;
+                form.DeviceArrival += (sender, e) => arrived = true;
 
-            Message message = Message.Create(form.Handle, 0x0219, new IntPtr(0x8000), IntPtr.Zero);
-            Call(form, typeof(frmMain), "WndProc", message);
+                Message message = Message.Create(form.Handle, 0x0219, new IntPtr(0x8000), IntPtr.Zero);
+                Call(form, typeof(frmMain), "WndProc", message);
 
-            Assert.True(arrived);
+                Assert.True(arrived);
+            });
         }
     }
 }

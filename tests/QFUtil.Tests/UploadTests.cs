@@ -24,17 +24,22 @@ namespace QFUtil.Tests
         /// </summary>
         private int UploadThroughTheWindow(string button, string port, BoardStandIn board_to_stop = null)
         {
-            frmMain form = this.ShowForm();
-            Get<ExButton>(form, button).PerformClick();
-            Pump(() => Get<int>(form, "_next") == 70, 15000);
-            ComboBox ports = Get<ComboBox>(form, "cmbPortList");
-            ports.SelectedItem = ports.Items.Cast<ComSearcher.ComPortInfo>().Single(info => info.PortName == port);
-            if (board_to_stop != null)
+            int step = 0;
+            OnUiThread(() =>
             {
-                board_to_stop.Dispose();
-            }
-            Get<Button>(form, "btnNext").PerformClick();
-            return Get<int>(form, "_next");
+                frmMain form = this.ShowForm();
+                Get<ExButton>(form, button).PerformClick();
+                Pump(() => Get<int>(form, "_next") == 70, 15000);
+                ComboBox ports = Get<ComboBox>(form, "cmbPortList");
+                ports.SelectedItem = ports.Items.Cast<ComSearcher.ComPortInfo>().Single(info => info.PortName == port);
+                if (board_to_stop != null)
+                {
+                    board_to_stop.Dispose();
+                }
+                Get<Button>(form, "btnNext").PerformClick();
+                step = Get<int>(form, "_next");
+            });
+            return step;
         }
 
         [Fact]
