@@ -133,8 +133,15 @@ namespace QFUtil
             {
                 this._my_assembly = Assembly.GetExecutingAssembly();
             }
+            Image old_image = this.BackgroundImage;
             Bitmap bmp = new Bitmap(this._my_assembly.GetManifestResourceStream(image_resource_name));
             this.BackgroundImage = (Image)bmp;
+            // The replaced screen's bitmap is released; the resource stream stays open, as a
+            // bitmap reads from its stream while it lives.
+            if (old_image != null)
+            {
+                old_image.Dispose();
+            }
             // The client area is resized to the image so each screen's artwork fills the window
             // exactly.
             this.ClientSize = this.BackgroundImage.Size;

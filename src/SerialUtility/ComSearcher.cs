@@ -176,7 +176,7 @@ namespace SerialUtility
         }
         /// <summary>
         /// Sets the flag and also calls CancelAsync, because SearchPort checks both. With the flag
-        /// set, RunWorkerCompleted skips OnEndSearching.
+        /// set, or the worker cancelled, RunWorkerCompleted skips OnEndSearching.
         /// </summary>
         public void CancelBackgroundWorker()
         {
@@ -189,11 +189,19 @@ namespace SerialUtility
 
         private void DoWork(object sender, DoWorkEventArgs e)
         {
-            // Clears the flag when the worker thread starts, so a cancel requested before this
-            // point does not stop the search.
+            // Clears the flag when the worker thread starts; a cancel requested before this point
+            // still stops the search through CancellationPending.
             _cancel_request = false;
             Searching = true;
-            this.SearchPort(e);
+            try
+            {
+                this.SearchPort(e);
+            }
+            finally
+            {
+                // An exception in SearchPort skips its own reset of SerialObject.Searching.
+                this.SerialObject.Searching = false;
+            }
         }
         private void ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
@@ -201,7 +209,11 @@ namespace SerialUtility
         private void RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             Searching = false;
-            if (CancelRequest)
+            if (e.Error != null)
+            {
+                SerialUtilityLog.ExceptionProc("SearchPort", e.Error);
+            }
+            if (CancelRequest || e.Cancelled)
             {
                 return;
             }

@@ -136,13 +136,14 @@ namespace SerialUtility
         {
             if (this.DebugOut)
             {
-                System.Console.WriteLine("[DEBUG] {0},{1}", System.DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss.fff"), line);
+                System.Console.WriteLine("[DEBUG] {0},{1}", System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss.fff"), line);
             }
         }
 
         /// <summary>
         /// Clears Received and ReceivedString before writing, so a reply left over from the
-        /// previous command is not taken for this one. Returns false when the port is closed.
+        /// previous command is not taken for this one. Returns false when the port is closed or
+        /// the write fails.
         /// </summary>
         public bool Send(SafeSerialPort com, string cmd)
         {
@@ -161,6 +162,7 @@ namespace SerialUtility
             catch (System.Exception ex)
             {
                 SerialUtilityLog.ExceptionProc("Send", ex);
+                return false;
             }
             finally
             {
@@ -176,7 +178,8 @@ namespace SerialUtility
         }
 
         /// <summary>
-        /// Returns false on StopRequest, a closed port, or no response within wait_msec.
+        /// Returns false on StopRequest, a failed send, no response within wait_msec, or an
+        /// exception.
         /// </summary>
         public bool SendAndWait(SafeSerialPort com, string cmd, int wait_msec)
         {
@@ -205,6 +208,7 @@ namespace SerialUtility
             catch (System.Exception ex)
             {
                 SerialUtilityLog.ExceptionProc("SendAndWait", ex);
+                return false;
             }
             finally
             {

@@ -161,9 +161,10 @@ namespace SerialUtility
             System.Collections.ArrayList preslist = new System.Collections.ArrayList();
             System.Text.RegularExpressions.Regex reg
                 = new System.Text.RegularExpressions.Regex(REGEX_COM_DEVICENAME);
-            ManagementClass cls
-              = new ManagementClass("Win32_PnPEntity");
-            foreach (ManagementObject obj in cls.GetInstances())
+            using (ManagementClass cls
+              = new ManagementClass("Win32_PnPEntity"))
+            using (ManagementObjectCollection instances = cls.GetInstances())
+            foreach (ManagementObject obj in instances)
             {
                 object nameobj = obj.GetPropertyValue("Name");
                 if (null == nameobj)

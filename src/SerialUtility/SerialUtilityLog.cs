@@ -28,7 +28,7 @@ namespace SerialUtility
         {
             if (DebugOut || force)
             {
-                System.Console.WriteLine("{0},{1}", DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss.fff"), line);
+                System.Console.WriteLine("{0},{1}", DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss.fff"), line);
             }
         }
     }

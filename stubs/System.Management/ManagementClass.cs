@@ -11,7 +11,7 @@ namespace System.Management
     /// each entry COM&lt;n&gt; in the current folder is one device, and its friendly name is the
     /// first line of COM&lt;n&gt;.name beside it, or "USB Serial Device".
     /// </summary>
-    public class ManagementClass
+    public class ManagementClass : IDisposable
     {
         const string DEFAULT_DEVICE_NAME = "USB Serial Device";
 
@@ -22,9 +22,9 @@ namespace System.Management
             this._path = path;
         }
 
-        public List<ManagementObject> GetInstances()
+        public ManagementObjectCollection GetInstances()
         {
-            List<ManagementObject> instances = new List<ManagementObject>();
+            ManagementObjectCollection instances = new ManagementObjectCollection();
             if (this._path != "Win32_PnPEntity")
             {
                 return instances;
@@ -50,6 +50,13 @@ namespace System.Management
                 instances.Add(instance);
             }
             return instances;
+        }
+
+        /// <summary>
+        /// Holds nothing to release.
+        /// </summary>
+        public void Dispose()
+        {
         }
     }
 }

@@ -90,6 +90,21 @@ namespace QFUtil.Tests
         }
 
         [Fact]
+        public void Send_FailsWhenTheWaitOrTheWriteFails()
+        {
+            BoardStandIn board = this.Own(new BoardStandIn("COM24"));
+            NorroroUSBSerialObject serial_obj = new NorroroUSBSerialObject(9600, 1, Parity.None, 8, StopBits.One, 500, 500);
+            using (SafeSerialPort com = new SafeSerialPort("COM24", 9600, Parity.None, 8, StopBits.One))
+            {
+                com.Open();
+
+                Assert.False(serial_obj.SendAndWait(com, "\r", -2));
+                board.Dispose();
+                Assert.False(serial_obj.Send(com, "\r"));
+            }
+        }
+
+        [Fact]
         public void Detector_ReportsPortsThatComeAndGoAfterStart()
         {
             ConcurrentQueue<string> events = new ConcurrentQueue<string>();
