@@ -49,17 +49,17 @@ namespace SerialUtility
             }
         }
 
-        #region _ComPorts
-        private List<string> _ComPorts;
+        #region ComPorts
+        private List<string> _com_ports;
         public List<string> ComPorts
         {
             get
             {
-                if (_ComPorts == null)
+                if (_com_ports == null)
                 {
-                    _ComPorts = new List<string>();
+                    _com_ports = new List<string>();
                 }
-                return _ComPorts;
+                return _com_ports;
             }
         }
         #endregion
@@ -136,18 +136,18 @@ namespace SerialUtility
         }
         #endregion
         #region ContainsKeys
-        private List<string> _containskeys;
+        private List<string> _contains_keys;
         public List<string> ContainsKeys
         {
             get
             {
-                if (_containskeys == null)
+                if (_contains_keys == null)
                 {
-                    _containskeys = new List<string>();
+                    _contains_keys = new List<string>();
                 }
-                return _containskeys;
+                return _contains_keys;
             }
-            set { _containskeys = value; }
+            set { _contains_keys = value; }
         }
         #endregion
 
@@ -253,7 +253,7 @@ namespace SerialUtility
         private void SearchPort(DoWorkEventArgs e)
         {
             var ports = SerialPortDetector.Instance.GetComDeciveList();
-            System.Collections.Generic.Dictionary<string, System.Management.ManagementObject> tmparr
+            System.Collections.Generic.Dictionary<string, System.Management.ManagementObject> port_devices
                 = new System.Collections.Generic.Dictionary<string, System.Management.ManagementObject>();
 
             int baudrate = 0;
@@ -264,15 +264,11 @@ namespace SerialUtility
             StopBits stop_bits = StopBits.One;
             int read_timeout = 0;
             int write_timeout = 0;
-            foreach (string porttmp in ports.Keys)
+            foreach (string port_name in ports.Keys)
             {
-                tmparr.Add(porttmp, ports[porttmp]);
+                port_devices.Add(port_name, ports[port_name]);
             }
 
-            baudrate = 0;
-            retry_num = 1;
-            read_timeout = 0;
-            write_timeout = 0;
             this.SerialObject.Searching = true;
             baudrate = this.SerialObject.Baudrate;
             parity = this.SerialObject.Parity;
@@ -280,14 +276,14 @@ namespace SerialUtility
             stop_bits = this.SerialObject.StopBits;
             read_timeout = this.SerialObject.ReadTimeout;
             write_timeout = this.SerialObject.WriteTimeout;
-            System.Text.StringBuilder strbui = new StringBuilder();
+            System.Text.StringBuilder captions = new StringBuilder();
 
-            foreach (string key in tmparr.Keys)
+            foreach (string key in port_devices.Keys)
             {
-                System.Management.ManagementObject tmpdat1 = tmparr[key];
+                System.Management.ManagementObject device = port_devices[key];
                 // A null Caption throws here and ends the search through the worker's error path.
-                string tmpmsg = string.Format("{0}:{1}", key, tmpdat1.Properties["Caption"].Value.ToString());
-                strbui.AppendLine(tmpmsg);
+                string tmpmsg = string.Format("{0}:{1}", key, device.Properties["Caption"].Value.ToString());
+                captions.AppendLine(tmpmsg);
             }
             int try_num = 50;
             do
@@ -301,17 +297,16 @@ namespace SerialUtility
                     e.Cancel = true;
                     break;
                 }
-                foreach (string key in tmparr.Keys)
+                foreach (string key in port_devices.Keys)
                 {
-                    System.Management.ManagementObject tmpdat1 = tmparr[key];
+                    System.Management.ManagementObject device = port_devices[key];
                     // With no keys every port qualifies. Matching is case-sensitive. A caption
                     // containing "bootloader" is never accepted, because every matching key hits
                     // the same skip.
                     if (0 < this.ContainsKeys.Count)
                     {
                         bool isFound = false;
-                        string tmpDeviceName = string.Empty;
-                        tmpDeviceName = tmpdat1.Properties["Caption"].Value.ToString();
+                        string tmpDeviceName = device.Properties["Caption"].Value.ToString();
                         foreach (string tmpText in this.ContainsKeys)
                         {
                             if (tmpDeviceName.Contains(tmpText))
@@ -332,7 +327,7 @@ namespace SerialUtility
                     if (Mode == SearchMode.ListUp)
                     {
                         ComPorts.Add(key);
-                        ComPortWithDevice.Add(new ComPortInfo(key, tmpdat1.Properties["Caption"].Value.ToString()));
+                        ComPortWithDevice.Add(new ComPortInfo(key, device.Properties["Caption"].Value.ToString()));
                         Found = true;
                     }
                     else
@@ -361,12 +356,12 @@ namespace SerialUtility
                     e.Cancel = true;
                     break;
                 }
-                // If reading the port list throws, tmparr stays empty. The next pass then checks
-                // nothing but still counts against the 50.
-                tmparr.Clear();
+                // If reading the port list throws, port_devices stays empty. The next pass then
+                // checks nothing but still counts against the 50.
+                port_devices.Clear();
                 try
                 {
-                    tmparr = SerialPortDetector.Instance.GetComDeciveList();
+                    port_devices = SerialPortDetector.Instance.GetComDeciveList();
                 }
                 catch (Exception ex)
                 {

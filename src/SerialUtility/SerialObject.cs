@@ -20,7 +20,7 @@ namespace SerialUtility
         }
         #endregion
 
-        #region ComPort
+        #region Port
         private string _port = string.Empty;
         public string Port
         {
@@ -164,17 +164,14 @@ namespace SerialUtility
                 SerialUtilityLog.ExceptionProc("Send", ex);
                 return false;
             }
-            finally
-            {
-            }
             return true;
         }
 
-        private bool _stop_reqest = false;
+        private bool _stop_request = false;
         public bool StopRequest
         {
-            get { return _stop_reqest; }
-            set { _stop_reqest = value; }
+            get { return _stop_request; }
+            set { _stop_request = value; }
         }
 
         /// <summary>

@@ -140,7 +140,7 @@ namespace SerialUtility
 
         private void WriteLine(string line)
         {
-            this.WriteLine("{0}", new[] { line });
+            this.WriteLine("{0}", line);
         }
         private void WriteLine(string format, params object[] args)
         {
@@ -157,8 +157,7 @@ namespace SerialUtility
         {
             string REGEX_COM_DEVICENAME = @"(COM[1-9][0-9]?[0-9]?)";
 
-            Dictionary<string, ManagementObject> tmpre = new Dictionary<string, ManagementObject>();
-            System.Collections.ArrayList preslist = new System.Collections.ArrayList();
+            Dictionary<string, ManagementObject> devices = new Dictionary<string, ManagementObject>();
             System.Text.RegularExpressions.Regex reg
                 = new System.Text.RegularExpressions.Regex(REGEX_COM_DEVICENAME);
             using (ManagementClass cls
@@ -176,7 +175,7 @@ namespace SerialUtility
 
                 System.Text.RegularExpressions.Match match = reg.Match(name);
                 string comname = match.Value;
-                tmpre.Add(comname, obj);
+                devices.Add(comname, obj);
                 WriteLine("----- [Properties]");
                 foreach (PropertyData prop in obj.Properties)
                 {
@@ -193,7 +192,7 @@ namespace SerialUtility
                 PhysicalAddress addr = card.GetPhysicalAddress();
                 this.WriteLine("[{0}] [{1}] [{2}]", card.Name, addr, card.Description);
             }
-            return tmpre;
+            return devices;
         }
         /// <summary>
         /// Reports removals first, then additions, then replaces the list with the current
