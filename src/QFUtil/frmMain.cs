@@ -43,7 +43,6 @@ namespace QFUtil
         public event EventHandler DeviceRemoveComplete;
         protected void OnDeviceChange(object sender, ref Message msg)
         {
-            Int32 lParam = msg.LParam.ToInt32();
             Int32 wParam = msg.WParam.ToInt32();
 
             // The event code is carried in wParam. Only arrival and removal are forwarded; all
@@ -129,13 +128,13 @@ namespace QFUtil
         private void ChangeBackground(string image_resource_name)
         {
             // The assembly is looked up once and reused for later background changes.
-            if (this._my_assembly == (Assembly)null)
+            if (this._my_assembly == null)
             {
                 this._my_assembly = Assembly.GetExecutingAssembly();
             }
             Image old_image = this.BackgroundImage;
             Bitmap bmp = new Bitmap(this._my_assembly.GetManifestResourceStream(image_resource_name));
-            this.BackgroundImage = (Image)bmp;
+            this.BackgroundImage = bmp;
             // The replaced screen's bitmap is released; the resource stream stays open, as a
             // bitmap reads from its stream while it lives.
             if (old_image != null)
@@ -240,8 +239,7 @@ namespace QFUtil
         /// </summary>
         private void LoadIniSetting()
         {
-            string ini_file = String.Empty;
-            ini_file = Path.Combine(Application.StartupPath, "setting.ini");
+            string ini_file = Path.Combine(Application.StartupPath, "setting.ini");
 
             if (File.Exists(ini_file) == false)
             {
@@ -251,9 +249,7 @@ namespace QFUtil
                 return;
             }
 
-            string after_str = string.Empty;
-
-            after_str = Program.GetIniValue(ini_file, "Setting", "Connecter");
+            string after_str = Program.GetIniValue(ini_file, "Setting", "Connecter");
             // Any value other than WHITE, in any letter case, counts as black. Likewise, only NO
             // counts as no logo below.
             if (after_str.ToUpper() == "WHITE")
@@ -394,7 +390,6 @@ namespace QFUtil
             if (!Properties.Settings.Default.SetupUtil)
             {
                 Point pos = new Point(21, 7);
-;
                 this.rdoSelect1.Visible = false;
                 this.rdoSelect2.Visible = false;
                 this.rdoBoard1.Visible = false;
@@ -845,7 +840,6 @@ namespace QFUtil
                 {
                     foreach (ComSearcher.ComPortInfo ci in this._searcher.ComPortWithDevice)
                     {
-                        string message = string.Format("{0}:{1}", ci.PortName, ci.DeviceName);
                         this.cmbPortList.Items.Add(ci);
                     }
                 }
@@ -877,12 +871,10 @@ namespace QFUtil
         /// <param name="next">動作切り替え位置番号</param>
         private void ChangeSequence(int next)
         {
-            string after_button_text = string.Empty;
-            string exit_button_text = string.Empty;
             string message = string.Empty;
             StringBuilder detail = new StringBuilder();
-            after_button_text = "[ " + this.btnNext.Text + " ] ボタンを押してください";
-            exit_button_text = "[ " + this.btnExit.Text + " ] ボタンを押してください";
+            string after_button_text = "[ " + this.btnNext.Text + " ] ボタンを押してください";
+            string exit_button_text = "[ " + this.btnExit.Text + " ] ボタンを押してください";
             // Steps 1 and 10 set no text, so the previous message stays on screen.
             switch (next)
             {
@@ -955,8 +947,7 @@ namespace QFUtil
 
             this.ButtonEnabled(false);
 
-            bool board = false;
-            board = this.chkVoltage.Checked;
+            bool is_3v3 = this.chkVoltage.Checked;
             if (_current_select_index < 0)
             {
                 return false;
@@ -967,12 +958,12 @@ namespace QFUtil
             if (_current_select_index == 1)
             {
                 // 白の場合
-                board = true;
+                is_3v3 = true;
             }
             else if (_current_select_index == 2)
             {
                 // 黒の場合
-                board = false;
+                is_3v3 = false;
             }
             else
             {
@@ -986,7 +977,7 @@ namespace QFUtil
                 // Folder rule: white uses hex\3.3v, black with a logo uses hex\5.0v, and black
                 // without a logo uses hex\5.0v\i2c. With StartupPath C:\Tool and a black board
                 // without a logo, the file is C:\Tool\hex\5.0v\i2c\NorroroArduino.ino.hex.
-                if (board)
+                if (is_3v3)
                 {
                     // 3.3Vの場合
                     this._hex_file_path = System.IO.Path.Combine(
@@ -1033,7 +1024,7 @@ namespace QFUtil
                 return false;
             }
             string cwd = System.Windows.Forms.Application.StartupPath;
-            if (Utility.Upload(this._target_com_port, this._env.FindBoardFromName("Melvivex"), this._hex_file_path, cwd, board) == false)
+            if (Utility.Upload(this._target_com_port, this._env.FindBoardFromName("Melvivex"), this._hex_file_path, cwd, is_3v3) == false)
             {
                 this.ButtonEnabled(true);
                 return false;
